@@ -241,7 +241,8 @@ namespace UnityEngine
             {
                 foreach(Collider2D other in colliders.Where(c => c.gameObject != trigger.gameObject && trigger.Overlaps(c.transform.position, c.size)))
                 {
-                    if(now.Add((trigger, other)) && !overlaps.Contains((trigger, other)))
+                    now.Add((trigger, other));
+                    if(!overlaps.Contains((trigger, other)))
                     {
                         Send(trigger.gameObject, "OnTriggerEnter2D", other);
                     }
