@@ -111,7 +111,7 @@ public class AchievementSystem : MonoBehaviour
     {
         // This is a prefix and not a full path. The achievement name is appended to it, so two
         // achievements with the same name share one file.
-        filePath = Path.Combine(Application.persistentDataPath, $"Achievement Data - ");
+        filePath = Path.Combine(Application.persistentDataPath, "Achievement Data - ");
     }
 
     void Start()
