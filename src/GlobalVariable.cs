@@ -164,7 +164,7 @@ public static class GlobalVariable
         else
         {
             gradeText.text = "F";
-            gradeText.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+            gradeText.color = Color.white;
         }
 
     }
