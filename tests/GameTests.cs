@@ -12,9 +12,9 @@ using Xunit;
 /// <summary>
 /// Each test starts the game afresh with its own data folder and plays it through example/'s input.
 /// </summary>
-public class JobTests
+public class GameTests
 {
-    public JobTests()
+    public GameTests()
     {
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
         GlobalVariable.onGodMode = false;
